@@ -32,7 +32,8 @@ namespace ZalroNor
         {
             // Both base addresses end in '/', which the route formats below rely on; "login/a/u"
             // yields ".../SMAAPI/login/a/u" inside.
-            get { return (UseInsideURL ? SMAAPI_INSIDE_URL : SMAAPI_OUTSIDE_URL); }
+            // The environment variables of the same names, where set, stand in place of the constants.
+            get { return (UseInsideURL ? Environment.GetEnvironmentVariable(nameof(SMAAPI_INSIDE_URL)) ?? SMAAPI_INSIDE_URL : Environment.GetEnvironmentVariable(nameof(SMAAPI_OUTSIDE_URL)) ?? SMAAPI_OUTSIDE_URL); }
         }
 
         public void login(string appid, string userid)
