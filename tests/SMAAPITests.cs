@@ -88,10 +88,13 @@ namespace ZalroNor
             var console = Console.Out;
             var output = new StringWriter();
             Console.SetOut(output);
+            // Console.Out is now a synchronized wrapper that writes under a lock on itself; read
+            // under the same lock, so that the background write never runs beside the read.
+            var synced = Console.Out;
             try
             {
                 SMAAPI.OutsideAPI.login("app1", "alice");
-                Assert.True(SpinWait.SpinUntil(() => output.ToString().Contains("System.Net.WebException"), 10000), output.ToString());
+                Assert.True(SpinWait.SpinUntil(() => { lock (synced) { return output.ToString().Contains("System.Net.WebException"); } }, 10000), output.ToString());
             }
             finally
             {
