@@ -72,11 +72,10 @@ namespace ZalroNor
                 {
 
                     var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(string.Format("{0}restapicall/{1}", SMAAPI_URL, appid));
-                    var postData = apicall;
                     // ASCII encoding replaces any non-ASCII character with '?', so the body length
                     // in bytes always equals the string length; a null apicall throws inside the
                     // task and is only logged.
-                    var data = System.Text.Encoding.ASCII.GetBytes(postData);
+                    var data = System.Text.Encoding.ASCII.GetBytes(apicall);
 
                     request.Method = "POST";
                     request.ContentType = "text";
@@ -109,8 +108,7 @@ namespace ZalroNor
                 {
 
                     var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(string.Format("{0}susact/{1}/{2}", SMAAPI_URL, appid, activityID));
-                    var postData = msg;
-                    var data = System.Text.Encoding.ASCII.GetBytes(postData);
+                    var data = System.Text.Encoding.ASCII.GetBytes(msg);
 
                     request.Method = "POST";
                     request.ContentType = "text";
@@ -143,8 +141,7 @@ namespace ZalroNor
                     // Four path segments in fixed order; the service route depends on appid,
                     // userid, menuid, actionid staying in this order.
                     var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(string.Format("{0}fatal/{1}/{2}/{3}/{4}", SMAAPI_URL, appid, userid, menuid, actionid));
-                    var postData = message;
-                    var data = System.Text.Encoding.ASCII.GetBytes(postData);
+                    var data = System.Text.Encoding.ASCII.GetBytes(message);
 
                     request.Method = "POST";
                     request.ContentType = "text";
